@@ -85,9 +85,9 @@ namespace Cylatra
             //debug
             if (Directory.Exists(AppDomain.CurrentDomain.BaseDirectory + "RunTime"))
             {
-                // This runs after the double-backslash collapse, because the pattern uses single
-                // backslashes and would not match the raw config text.
-                strConfigNew = strConfigNew.Replace("System\\Logs\\", "RunTime\\Logs\\");
+                // This runs after the double-backslash collapse, so the pattern uses the path
+                // separator that the collapse left, and would not match the raw config text.
+                strConfigNew = strConfigNew.Replace(Path.Combine("System", "Logs") + Path.DirectorySeparatorChar, Path.Combine("RunTime", "Logs") + Path.DirectorySeparatorChar);
             }
 
             MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(strConfigNew));
@@ -111,9 +111,9 @@ namespace Cylatra
             string strConfigNew = strConfig.Replace("log.txt", LogName);
             //linux路径
             strConfigNew = strConfigNew.Replace(@"\\", Path.DirectorySeparatorChar.ToString());
-            // FolderName replaces the default folder. The result always ends with a backslash, so
-            // FolderName should not end with one.
-            strConfigNew = strConfigNew.Replace("System\\Logs\\", FolderName + "\\");
+            // FolderName replaces the default folder. The result always ends with the path
+            // separator, so FolderName should not end with one.
+            strConfigNew = strConfigNew.Replace(Path.Combine("System", "Logs") + Path.DirectorySeparatorChar, FolderName + Path.DirectorySeparatorChar);
             MemoryStream stream = new MemoryStream(Encoding.UTF8.GetBytes(strConfigNew));
             XmlConfigurator.Configure(stream);
             stream.Close();

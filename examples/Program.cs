@@ -1,0 +1,23 @@
+using System;
+
+namespace Examples
+{
+    /// <summary>
+    /// Runs the example named by the first argument, e.g. "examples.exe log".
+    /// </summary>
+    public static class Program
+    {
+        public static void Main(string[] args)
+        {
+            switch (args.Length > 0 ? args[0] : "")
+            {
+                case "log":
+                    LogExample.Run();
+                    break;
+                default:
+                    Console.WriteLine("usage: examples.exe log");
+                    break;
+            }
+        }
+    }
+}
