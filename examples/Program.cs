@@ -14,8 +14,11 @@ namespace Examples
                 case "log":
                     LogExample.Run();
                     break;
+                case "host":
+                    HostExample.Run(args);
+                    break;
                 default:
-                    Console.WriteLine("usage: examples.exe log");
+                    Console.WriteLine("usage: examples.exe log | host PLUGIN URL PAGE [name=value ...]");
                     break;
             }
         }

@@ -13,12 +13,12 @@ namespace PluginSample
         public void Process(ResponseEntry response, Dictionary<string, string> result)
         {
             Console.WriteLine("Process：" + response.Url);
-            // Matches only a lowercase "<title>" tag without attributes; the page URL is printed a
-            // second time only when it has one.
+            // Matches only a lowercase "<title>" tag without attributes; the title is printed
+            // only when the page has one.
             Match m = Regex.Match(response.RawText, "<title>(?<t>[^<]*)");
             if (m.Success)
             {
-                Console.WriteLine(response.Url);
+                Console.WriteLine(m.Groups["t"].Value);
             }
         }
     }
