@@ -19,8 +19,8 @@ namespace 百度翻译
 
         /// <summary>
         /// Text with two or more tags is split on the tags and only the text between them is
-        /// translated. Exactly one tag is handled by splitting on that tag's literal text. With no
-        /// tag the whole string is sent in one request.
+        /// translated. Exactly one tag is handled by splitting on that tag's literal text, and each
+        /// tag stays where it stood. With no tag the whole string is sent in one request.
         /// </summary>
         public string Translatecol(string SourceContent, string sourceLanguage, string targetLanguage)
         {
@@ -53,9 +53,9 @@ namespace 百度翻译
                     }
 
                     translated = GetTranslateContent(part, sourceLanguage, targetLanguage);
-                    // Each result line ends with a line break, so one is removed when the source
-                    // segment had none.
-                    if (!part.EndsWith("\r\n") && translated.EndsWith("\r\n"))
+                    // Each result line ends with a line break ("\r\n" or "\n", as AppendLine
+                    // writes it), so one is removed when the source segment had none.
+                    if (!part.EndsWith("\n") && translated.EndsWith("\n"))
                     {
                         translated = translated.TrimEnd('\r', '\n');
                     }
@@ -67,14 +67,15 @@ namespace 百度翻译
             else if (tags.Count == 1)
             {
                 string tag = tags[0].Groups[0].Value;
-                StringBuilder builder = new StringBuilder();
-                // The tag is written after every segment. For "a<b>c" this gives "A<b>C<b>".
-                string[] segments = SourceContent.Split(new string[] { tag }, StringSplitOptions.RemoveEmptyEntries);
+                // The segments are joined again by the tag, so "a<b>c" gives "A<b>C" and "<br>x"
+                // gives "<br>X"; empty segments are not sent.
+                string[] segments = SourceContent.Split(new string[] { tag }, StringSplitOptions.None);
                 for (int index = 0; index < segments.Length; index++)
                 {
-                    builder.Append(GetTranslateContent(segments[index], sourceLanguage, targetLanguage) + tag);
+                    if (segments[index].Length > 0)
+                        segments[index] = GetTranslateContent(segments[index], sourceLanguage, targetLanguage);
                 }
-                SourceContent = builder.ToString();
+                SourceContent = string.Join(tag, segments);
             }
             else
             {
