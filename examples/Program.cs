@@ -17,8 +17,11 @@ namespace Examples
                 case "host":
                     HostExample.Run(args);
                     break;
+                case "syntax":
+                    SyntaxExample.Run();
+                    break;
                 default:
-                    Console.WriteLine("usage: examples.exe log | host PLUGIN URL PAGE [name=value ...]");
+                    Console.WriteLine("usage: examples.exe log | syntax | host PLUGIN URL PAGE [name=value ...]");
                     break;
             }
         }

@@ -58,7 +58,7 @@ namespace VelneNo.Syntax.Parsers
 			if( IsBool(obj1) && IsBool(obj2) )
 				return (bool)obj1 == (bool)obj2;
 			else if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 == (int)obj2;
+				return Convert.ToDouble(obj1) == Convert.ToDouble(obj2);
 			else if( IsString(obj1) && IsString(obj2) )
 				return (string)obj1 == (string)obj2;
 			
@@ -70,7 +70,7 @@ namespace VelneNo.Syntax.Parsers
 			if( IsBool(obj1) && IsBool(obj2) )
 				return (bool)obj1 != (bool)obj2;
 			else if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 != (int)obj2;
+				return Convert.ToDouble(obj1) != Convert.ToDouble(obj2);
 			else if( IsString(obj1) && IsString(obj2) )
 				return (string)obj1 != (string)obj2;
 			
@@ -80,7 +80,7 @@ namespace VelneNo.Syntax.Parsers
 		private object EvaluateLess(object obj1, object obj2)
 		{
 			if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 < (int)obj2;
+				return Convert.ToDouble(obj1) < Convert.ToDouble(obj2);
 			
 			return null;
 		}
@@ -88,7 +88,7 @@ namespace VelneNo.Syntax.Parsers
 		private object EvaluateMore(object obj1, object obj2)
 		{
 			if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 > (int)obj2;
+				return Convert.ToDouble(obj1) > Convert.ToDouble(obj2);
 			
 			return null;
 		}
@@ -96,7 +96,7 @@ namespace VelneNo.Syntax.Parsers
 		private object EvaluateLessOrEqual(object obj1, object obj2)
 		{
 			if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 <= (int)obj2;
+				return Convert.ToDouble(obj1) <= Convert.ToDouble(obj2);
 			
 			return null;
 		}
@@ -104,7 +104,7 @@ namespace VelneNo.Syntax.Parsers
 		private object EvaluateMoreOrEqual(object obj1, object obj2)
 		{
 			if( IsNumeric(obj1) && IsNumeric(obj2) )
-				return (int)obj1 >= (int)obj2;
+				return Convert.ToDouble(obj1) >= Convert.ToDouble(obj2);
 			
 			return null;
 		}
@@ -232,10 +232,13 @@ namespace VelneNo.Syntax.Parsers
 			return null;
 		}
 
+		/// <summary>
+		/// Raises to the power; the result is truncated to an int, as integer division is.
+		/// </summary>
 		private object EvaluateExp(object obj1, object obj2)
 		{
 			if( IsInteger(obj1) && IsInteger(obj2) )
-				return (int)obj1 ^ (int)obj2;
+				return (int)Math.Pow((int)obj1, (int)obj2);
 			
 			return null;
 		}
