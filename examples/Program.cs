@@ -20,8 +20,11 @@ namespace Examples
                 case "syntax":
                     SyntaxExample.Run();
                     break;
+                case "dongle":
+                    DongleExample.Run();
+                    break;
                 default:
-                    Console.WriteLine("usage: examples.exe log | syntax | host PLUGIN URL PAGE [name=value ...]");
+                    Console.WriteLine("usage: examples.exe log | syntax | dongle | host PLUGIN URL PAGE [name=value ...]");
                     break;
             }
         }
