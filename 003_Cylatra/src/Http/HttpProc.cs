@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Net;
 using System.Text;
@@ -64,7 +65,7 @@ namespace Cylatra.Http
                     resHtml = reader.ReadToEnd();
                 }
             }
-            catch (WebException)
+            catch (Exception exception) when (exception is WebException || exception is IOException)
             {
             }
         }
