@@ -36,6 +36,7 @@ namespace Tests
         public void OperatorsOverIntsDoublesBoolsAndStrings()
         {
             Assert.True(Holds(Op(">", 156, N("2.5"), N("1"))));
+            Assert.True(Holds(Op("&&", 153, Op("<", 156, N("1"), N("1.5")), Op(">=", 156, N("2.5"), N("2.5")))));
             Assert.True(Holds(Op("==", 155, N("1.5"), Op("-", 159, N("3"), N("1.5")))));
             Assert.True(Holds(Op("<>", 213, N("7.5"), Op("/", 160, N("15"), N("2")))));
             Assert.True(Holds(Op("<=", 156, Op("%", 160, N("7"), N("4")), Op("*", 160, N("1.5"), N("2")))));

@@ -59,19 +59,30 @@ namespace Tests
         [Fact]
         public void TagsStayWhereTheyStood()
         {
-            var result = Processed(new Dictionary<string, string> { { "内容", "<p>你好</p>" }, { "翻译标签", "内容" } });
+            var result = Processed(new Dictionary<string, string> { { "内容", "<p>你好</p>" }, { "标题", "<b>b</b>" }, { "翻译标签", "内容,标题" } });
             Assert.Equal("<p>[zh>en] 你好</p>", result["内容"]);
+            Assert.Equal("<b>[zh>en] b</b>", result["标题"]);
             result = Processed(new Dictionary<string, string> { { "内容", "<br>你好" }, { "标题", "早<br>你好" }, { "翻译标签", "内容,标题" } });
             Assert.Equal("<br>[zh>en] 你好" + NL, result["内容"]);
             Assert.Equal("[zh>en] 早" + NL + "<br>[zh>en] 你好" + NL, result["标题"]);
         }
 
         [Fact]
-        public void FailedRequestLeavesResHtmlEmpty()
+        public void FailedRequestLeavesResHtmlEmptyAndTheFieldAsItWas()
         {
             HttpProc http = new HttpProc { Address = "http://127.0.0.1:1/" };
             http.Proc();
             Assert.Equal("", http.ResHtml);
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            try
+            {
+                Assert.Equal("你好", Processed(new Dictionary<string, string> { { "内容", "你好" } })["内容"]);
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
         }
     }
 }

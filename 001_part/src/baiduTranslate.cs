@@ -29,8 +29,9 @@ namespace 百度翻译
             {
                 string translated = "";
                 string[] parts = Regex.Split(SourceContent, "<[^>]*?>", RegexOptions.IgnoreCase);
-                foreach (string part in parts)
+                for (int segment = 0; segment < parts.Length; segment++)
                 {
+                    string part = parts[segment];
                     if (string.IsNullOrEmpty(part))
                     {
                         continue;
@@ -59,9 +60,14 @@ namespace 百度翻译
                     {
                         translated = translated.TrimEnd('\r', '\n');
                     }
-                    // Replace swaps every occurrence of this segment's text in the whole content,
-                    // not only the one between these tags.
-                    SourceContent = SourceContent.Replace(part, translated);
+                    // Only this segment is swapped; the content is joined again from the segments
+                    // and the tags that stood between them, so tags and other text stay untouched.
+                    parts[segment] = translated;
+                }
+                SourceContent = parts[0];
+                for (int segment = 0; segment < tags.Count; segment++)
+                {
+                    SourceContent += tags[segment].Value + parts[segment + 1];
                 }
             }
             else if (tags.Count == 1)
@@ -95,8 +101,8 @@ namespace 百度翻译
             string postData = string.Format("from={0}&to={1}&query={2}&transtype=trans", sourceLanguage, targetLanguage, HttpUtility.UrlEncode(SourceContent, Encoding.UTF8));
             http.StrPostdata = postData;
 
-            // Retries last at most 30 seconds and 500 attempts, with 1 second between them. If the
-            // deadline passes, the last response is parsed anyway.
+            // Retries last at most 30 seconds and 500 attempts, with 1 second between them. If no
+            // good reply comes by then, the text is returned untranslated.
             DateTime deadline = DateTime.Now.AddMilliseconds(30000d);
             for (int attempt = 0; attempt < 500; attempt++)
             {
@@ -109,11 +115,11 @@ namespace 百度翻译
                 // key and contains trans_result.
                 if (http.ResHtml.Length >= 50 && !http.ResHtml.Contains("\"error\":") && http.ResHtml.Contains("trans_result"))
                 {
-                    break;
+                    return GetTranslateResult(http.ResHtml);
                 }
                 Thread.Sleep(1000);
             }
-            return GetTranslateResult(http.ResHtml);
+            return SourceContent;
         }
 
         private string GetTranslateResult(string html)

@@ -48,6 +48,7 @@ namespace Cylatra
         //log仓库名称
         private const string LOG_REPOSITORY = "Default";
 
+        [ThreadStatic]
         private static log4net.ILog m_log;
         #endregion
 
@@ -153,7 +154,7 @@ namespace Cylatra
         {
             // Only a false condition is logged, and always at Info level.
             if (condition == false)
-                Write(message, MessageType.Info);
+                Write(message, MessageType.Info, type);
         }
 
         #endregion
@@ -195,8 +196,8 @@ namespace Cylatra
         }
         private static void DoLog(string message, MessageType messageType, Exception ex, Type type)
         {
-            // Each call replaces the shared m_log, so its value is only meaningful within the
-            // current call.
+            // Each call replaces this thread's m_log, so its value is only meaningful within
+            // the current call.
             m_log = LogManager.GetLogger(type);
 
             switch (messageType)

@@ -265,12 +265,12 @@ namespace VelneNo.Syntax.Parsers
 
 		private object EvaluateInc(object obj)
 		{
-			return EvaluatePlus(obj);
+			return EvaluatePlus(obj, 1);
 		}
 
 		private object EvaluateDec(object obj)
 		{
-			return EvaluateMinus(obj);
+			return EvaluateMinus(obj, 1);
 		}
 
 		/// <summary>
