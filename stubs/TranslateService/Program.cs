@@ -1,4 +1,4 @@
-// Stand-in for the online translation service that 001_part's baiduTranslate posts to, which
+// Stand-in for the online translation service that baiduTranslate posts to, which
 // can't be had here. It is reached as the HTTP proxy (http_proxy, or WebRequest.DefaultWebProxy)
 // and answers every form POST of from, to and query the way baiduTranslate reads the answer: one
 // trans_result entry per non-empty line of query, whose dst is the line marked with the
