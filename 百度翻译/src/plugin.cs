@@ -6,7 +6,7 @@ namespace 百度翻译
 {
     public class plugin : SpiderInterface.IResultProcesser
     {
-        public static object golbelock = new object();
+        public static object globalLock = new object();
 
         private baiduTranslate baiduTra = new baiduTranslate();
 
@@ -24,14 +24,14 @@ namespace 百度翻译
         {
             // The lock is static, so every plugin instance is serialized. Together with the 3
             // second sleep at the end, this paces calls to the service.
-            lock (golbelock)
+            lock (globalLock)
             {
                 List<string> labels = new List<string>();
                 // Field names come as a comma-separated list and are trimmed. Names missing from
                 // the result are dropped. Without the list, only 内容 is translated.
                 if (result.ContainsKey("翻译标签"))
                 {
-                    string[] names = result["翻译标签"].ToString().Split(',');
+                    string[] names = result["翻译标签"].Split(',');
                     foreach (string name in names)
                     {
                         if (result.ContainsKey(name.Trim()))
@@ -47,7 +47,7 @@ namespace 百度翻译
 
                 if (result.ContainsKey("翻译方向"))
                 {
-                    string direction = result["翻译方向"].ToString();
+                    string direction = result["翻译方向"];
                     // A direction such as "zh>en>ja" chains translations. IndexOf > 0 requires a
                     // language before the first '>'. A direction that was set stays on this
                     // instance for later results that give none.
@@ -74,7 +74,7 @@ namespace 百度翻译
                         // is the input to the next.
                         if (baiduTra.TranslationDirection.Length - step > 1)
                         {
-                            result[label] = baiduTra.Translatecol(result[label].ToString(), baiduTra.TranslationDirection[step], baiduTra.TranslationDirection[step + 1]);
+                            result[label] = baiduTra.Translatecol(result[label], baiduTra.TranslationDirection[step], baiduTra.TranslationDirection[step + 1]);
                         }
                     }
                 }
