@@ -228,7 +228,7 @@ namespace Cylatra
         public static void Application_ThreadException(object sender, System.Threading.ThreadExceptionEventArgs e)
         {
             // A missing exception produces no entry.
-            var exception = e.Exception as Exception;
+            var exception = e.Exception;
 
             if (exception == null)
                 return;

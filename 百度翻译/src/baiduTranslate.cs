@@ -98,8 +98,7 @@ namespace 百度翻译
             http.Encoding = Encoding.UTF8;
             http.Referer = "http://fanyi.baidu.com/translate";
             http.WebProxy = WebRequest.DefaultWebProxy;
-            string postData = string.Format("from={0}&to={1}&query={2}&transtype=trans", sourceLanguage, targetLanguage, HttpUtility.UrlEncode(SourceContent, Encoding.UTF8));
-            http.StrPostdata = postData;
+            http.StrPostdata = string.Format("from={0}&to={1}&query={2}&transtype=trans", sourceLanguage, targetLanguage, HttpUtility.UrlEncode(SourceContent, Encoding.UTF8));
 
             // Retries last at most 30 seconds and 500 attempts, with 1 second between them. If no
             // good reply comes by then, the text is returned untranslated.
